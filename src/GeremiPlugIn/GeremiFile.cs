@@ -159,8 +159,8 @@ namespace PrimeWorks.GeremiFormat
 
         private string GetFileName(string a_strOutputPath, string a_strName)
         {
-            return string.Format(@"{0}\{1}{2}_{3}_{4}{5}", a_strOutputPath, VALMEBEX_LOGGER,
-                a_strName, m_strChannelNumber, m_enFunctionType.ToString(), GEREMI_EXT);
+            return Path.Combine(a_strOutputPath, string.Format(@"{0}{1}_{2}_{3}{4}", VALMEBEX_LOGGER,
+                a_strName, m_strChannelNumber, m_enFunctionType.ToString(), GEREMI_EXT));
         }
 
         private bool SetChannelDescriptions(LoggingFunction a_objLoggingFunction)
