@@ -127,6 +127,10 @@ namespace GeremiPlugIn.Tests
 		public void ReadsDateFormatHeaderAndSeparatorFromTheConfigFile()
 		{
 			AddFunction("Flow A1", LoggingFunctionEnum.Logging, ReadingsTypeEnum.SettledAverages, DataUnitsEnum.m3PerSec, 1.5);
+			string strDateFormat = GeremiFile.DateFormat;
+			string strDateTimeHeader = GeremiFile.DateTimeHeader;
+			string strSeparatorString = GeremiFile.SeparatorString;
+			SeparatorType enSeparatorType = GeremiFile.SeparatorType;
 			File.WriteAllLines(GeremiFile.GEREMI_CONFIG_FILE,
 				new[] { "format date=yyyy-MM-dd HH:mm", "nom date=Horodatage", "separateur=comma" });
 			try
@@ -137,10 +141,10 @@ namespace GeremiPlugIn.Tests
 			finally
 			{
 				File.Delete(GeremiFile.GEREMI_CONFIG_FILE);
-				GeremiFile.DateFormat = @"dd/MM/yyyy HH:mm:ss";
-				GeremiFile.DateTimeHeader = @"Date - Heure";
-				GeremiFile.SeparatorString = "\t";
-				GeremiFile.SeparatorType = SeparatorType.Tab;
+				GeremiFile.DateFormat = strDateFormat;
+				GeremiFile.DateTimeHeader = strDateTimeHeader;
+				GeremiFile.SeparatorString = strSeparatorString;
+				GeremiFile.SeparatorType = enSeparatorType;
 			}
 
 			Assert.Equal(new[] { "Horodatage,M_DEBIT2", "2026-08-01 10:00,1.5" }, ReadFile("PS1_01_DEB.TXT"));
