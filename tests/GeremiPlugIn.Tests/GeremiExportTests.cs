@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using PrimeWorks.CommonData;
 using PrimeWorks.DataBaseLibrary;
@@ -157,13 +158,23 @@ namespace GeremiPlugIn.Tests
 				DataUnitsEnum.m3PerSec, 1);
 			LoggingFunction objNew = new LoggingFunction("Flow A1", "S1", LoggingFunctionEnum.Logging,
 				ReadingsTypeEnum.SettledAverages, DataUnitsEnum.m3PerSec);
-			objNew.AddReading(m_dtStart.AddMinutes(15), 2);
+			objNew.AddReading(m_dtStart.AddMinutes(15), 2.5);
 
-			m_objExport.ExportObject(objExisting, objNew, null);
-			Assert.Equal(new[] { "Date - Heure\tM_DEBIT2", "01/08/2026 10:15:00\t2" }, ReadFile("PS1_01_DEB.TXT"));
+			// on a machine whose decimal separator is a comma, the file still takes a "."
+			CultureInfo objOldCultureInfo = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+			try
+			{
+				m_objExport.ExportObject(objExisting, objNew, null);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = objOldCultureInfo;
+			}
+			Assert.Equal(new[] { "Date - Heure\tM_DEBIT2", "01/08/2026 10:15:00\t2.5" }, ReadFile("PS1_01_DEB.TXT"));
 
 			m_objExport.ExportObject(objExisting, null, null);
-			Assert.Equal(new[] { "Date - Heure\tM_DEBIT2", "01/08/2026 10:15:00\t2", "01/08/2026 10:00:00\t1" },
+			Assert.Equal(new[] { "Date - Heure\tM_DEBIT2", "01/08/2026 10:15:00\t2.5", "01/08/2026 10:00:00\t1" },
 				ReadFile("PS1_01_DEB.TXT"));
 		}
 	}
