@@ -218,18 +218,8 @@ namespace PrimeWorks.GeremiFormat
 				exportInfo.StartTime = dataSource.DataStart;
 				exportInfo.FinishTime = dataSource.DataFinish;
 			}
-			System.Globalization.CultureInfo objOldCultureInfo = System.Threading.Thread.CurrentThread.CurrentCulture;
-			try
-			{
-				// set the thread culture to en-GB to force display "." as decimal separator
-				System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
-				GeremiFile geremiFile = new GeremiFile(((IPlugInFileFormat)this).TextEncoding);
-				geremiFile.WriteFile(this, dataSource, exportInfo);
-			}
-			finally
-			{
-				System.Threading.Thread.CurrentThread.CurrentCulture = objOldCultureInfo;
-			}
+			GeremiFile geremiFile = new GeremiFile(((IPlugInFileFormat)this).TextEncoding);
+			geremiFile.WriteFile(this, dataSource, exportInfo);
 
 		}
 

@@ -225,7 +225,9 @@ namespace PrimeWorks.GeremiFormat
         }
         private string FormatValueLine(double a_dblvalue, System.DateTime a_objValueTime)
         {
-            return string.Format("{0}{1}{2}", a_objValueTime.ToString(DateFormat),
+            // en-GB, whatever the caller's culture, to write "." as decimal separator
+            System.Globalization.CultureInfo objCultureInfo = System.Globalization.CultureInfo.GetCultureInfo("en-GB");
+            return string.Format(objCultureInfo, "{0}{1}{2}", a_objValueTime.ToString(DateFormat, objCultureInfo),
                 SeparatorString, a_dblvalue);
         }
 
