@@ -65,12 +65,12 @@ namespace PrimeWorks.GeremiFormat
             bool bSuccessfulWrite = true;
             double dblValue;
             DateTime dateTime;
-            DateTime a_dtCurrent;
+            DateTime dtCurrent;
             StreamWriter objStreamWriter = null;
             StreamReader objStreamReader = null;
             List<string> objExportedValuesList = new List<string>();
 
-            a_dtCurrent = a_objExportInfo.StartTime;
+            dtCurrent = a_objExportInfo.StartTime;
 
             try
             {
@@ -117,7 +117,7 @@ namespace PrimeWorks.GeremiFormat
                                 SeparatorString, m_strChannelDescription));
                         }
 
-                        if (objLoggingFunction.GetFirstReading(out dblValue, out dateTime, a_dtCurrent, deDataUnits))
+                        if (objLoggingFunction.GetFirstReading(out dblValue, out dateTime, dtCurrent, deDataUnits))
                         {
                             bool bFirst = true;
                             do
