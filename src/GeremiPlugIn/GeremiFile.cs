@@ -53,10 +53,6 @@ namespace PrimeWorks.GeremiFormat
             {
                 bSuccessfulWrite = false;
             }
-            finally
-            {
-
-            }
             return bSuccessfulWrite;
         }
 
